@@ -35,7 +35,7 @@ internal static class Program
         cooking.m_conversion.Add(new CookingStation.ItemConversion { m_from = new GameObject("RawMeat").AddComponent<ItemDrop>(), m_cookTime = 25f });
         cooking.m_conversion.Add(new CookingStation.ItemConversion { m_from = new GameObject("NeckTail").AddComponent<ItemDrop>(), m_cookTime = 20f });
 
-        ZDO sapling = zdoMan.CreateNewZDO(new Vector3(2f, 0f, 0f), scene.AddPrefab(saplingPrefab));
+        ZDO sapling = zdoMan.CreateNewZDO(new Vector3(6f, 0f, 0f), scene.AddPrefab(saplingPrefab));
         sapling.Set(ZDOVars.s_plantTime, start.AddSeconds(-5).Ticks);
         sapling.Set(ZDOVars.s_seed, 12345);
         ZDO fermenter = zdoMan.CreateNewZDO(new Vector3(-2f, 0f, 0f), scene.AddPrefab(fermenterPrefab));
@@ -60,6 +60,12 @@ internal static class Program
             net.Time = start.AddSeconds(second);
             if (second > 0) { smelted += SmelterSecond(furnace); CookingSecond(stove, cooking); }
             manager.SendMessage("Update");
+            string said = second == 60 ? "!station" : second == 90 ? "!station repair" : null;
+            if (said != null)
+            {
+                Console.WriteLine("[" + second + "s] player 42 says " + said);
+                rpc.Receive(42L, "ChatMessage", new Vector3(0f, 0f, 0f), 0, new UserInfo(), said);
+            }
             for (; shown < rpc.Sent.Count; shown++)
                 Console.WriteLine("[" + second + "s] to player " + rpc.Sent[shown].Target + ": " + rpc.Sent[shown].Args[1]);
         }

@@ -16,6 +16,7 @@ namespace ServerRates
         private const float PrunePeriod = 60f;
         private float _nextPass, _nextPrune;
         private readonly List<ZDO> _zdos = new List<ZDO>();
+        private ZRoutedRpc _rpc;
 
         private void Awake()
         {
@@ -27,6 +28,12 @@ namespace ServerRates
         private void Update()
         {
             if (ZNet.instance == null || ZDOMan.instance == null) return;
+            // The chat command is registered once on each new routed call instance.
+            if (ZRoutedRpc.instance != null && ZRoutedRpc.instance != _rpc)
+            {
+                _rpc = ZRoutedRpc.instance;
+                _rpc.Register<Vector3, int, UserInfo, string>("ChatMessage", OnChat);
+            }
             float now = Time.time;
             if (now < _nextPass) return;
             _nextPass = now + PassPeriod;
@@ -45,6 +52,14 @@ namespace ServerRates
             if (now < _nextPrune) return;
             _nextPrune = now + PrunePeriod;
             StationBoost.Prune();
+        }
+
+        // Every player's chat reaches the server too; "!station" and "!station repair" answer
+        // the sender alone.
+        private static void OnChat(long sender, Vector3 position, int type, UserInfo user, string text)
+        {
+            if (text == "!station" || text == "!station repair")
+                StationBoost.Inspect(new CommandContext(sender, position), text == "!station repair");
         }
     }
 }

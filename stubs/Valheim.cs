@@ -147,15 +147,35 @@ public sealed class ZNetScene
     }
 }
 
-// Routed calls between the server and the players; it keeps what was sent to each peer.
+// Routed calls between the server and the players; it keeps what was sent to each peer and
+// hands the host's messages from a peer to the registered handlers.
 public sealed class ZRoutedRpc
 {
     public static ZRoutedRpc instance;
     public readonly List<(long Target, string Method, object[] Args)> Sent = new List<(long Target, string Method, object[] Args)>();
+    private readonly Dictionary<string, List<Action<long, object[]>>> _handlers = new Dictionary<string, List<Action<long, object[]>>>();
 
     public ZRoutedRpc() { instance = this; }
 
     public void InvokeRoutedRPC(long targetPeerID, string methodName, params object[] parameters) { Sent.Add((targetPeerID, methodName, parameters)); }
+
+    public void Register<T1, T2, T3, T4>(string name, Action<long, T1, T2, T3, T4> f)
+    {
+        if (!_handlers.ContainsKey(name)) _handlers[name] = new List<Action<long, object[]>>();
+        _handlers[name].Add((sender, p) => f(sender, (T1)p[0], (T2)p[1], (T3)p[2], (T4)p[3]));
+    }
+
+    // A routed call from the peer sender, as it reaches the server.
+    public void Receive(long sender, string methodName, params object[] parameters)
+    {
+        List<Action<long, object[]>> handlers;
+        if (_handlers.TryGetValue(methodName, out handlers)) foreach (Action<long, object[]> h in handlers) h(sender, parameters);
+    }
+}
+
+// Who sent a chat message.
+public sealed class UserInfo
+{
 }
 
 public class Plant : MonoBehaviour

@@ -111,5 +111,39 @@ namespace ServerRates.Tests
             Assert.Equal(0f, smelter.GetFloat(ZDOVars.s_accTime, 0f));
             Assert.Equal(0u, plant.DataRevision + smelter.DataRevision);
         }
+
+        [Fact]
+        public void StationCommandRepliesSmelterValuesAndRepairEmptiesItsWorkTime()
+        {
+            World world = new World("Smelter = 2");
+            ZDO smelter = world.Place(world.Smelter, 2f);
+            smelter.Owner = 1L;
+            smelter.Set(ZDOVars.s_fuel, 5f);
+            smelter.Set(ZDOVars.s_queued, 3);
+            smelter.Set(ZDOVars.s_bakeTimer, 12.5f);
+            smelter.Set(ZDOVars.s_accTime, 7f);
+            world.Run(0f);
+
+            world.Rpc.Receive(42L, "ChatMessage", new Vector3(0f, 0f, 0f), 0, new UserInfo(), "!station");
+            Assert.Equal(new List<string> { "smelter 2m owner=server rev=0 fuel=5 queued=3 bake=12.5 acc=7", "  time per item: 15s (vanilla 30s, x2)" }, world.Messages(42L));
+            Assert.Equal(7f, smelter.GetFloat(ZDOVars.s_accTime, 0f));
+
+            world.Rpc.Receive(42L, "ChatMessage", new Vector3(0f, 0f, 0f), 0, new UserInfo(), "!station repair");
+            Assert.Equal("  -> work time store set to 0", world.Messages(42L)[4]);
+            Assert.Equal(0f, smelter.GetFloat(ZDOVars.s_accTime, 0f));
+        }
+
+        [Fact]
+        public void StationCommandWithNoStationNearAndOtherChatText()
+        {
+            World world = new World("");
+            world.Place(world.Smelter, 9f);
+            world.Run(0f);
+
+            world.Rpc.Receive(42L, "ChatMessage", new Vector3(0f, 0f, 0f), 0, new UserInfo(), "hello");
+            world.Rpc.Receive(42L, "ChatMessage", new Vector3(0f, 0f, 0f), 0, new UserInfo(), "!station");
+
+            Assert.Equal(new List<string> { "No station within 8 m of you." }, world.Messages(42L));
+        }
     }
 }
