@@ -16,7 +16,7 @@ namespace ServerRates
 
         public void Reply(string text)
         {
-            if (ZRoutedRpc.instance != null) ZRoutedRpc.instance.InvokeRoutedRPC(_peer, "ShowMessage", 1, text);
+            ZRoutedRpc.instance.InvokeRoutedRPC(_peer, "ShowMessage", 1, text);
         }
     }
 }
