@@ -38,8 +38,8 @@ namespace ServerRates
             if (Known.TryGetValue(hash, out known)) return known;
             if (NotAStation.Contains(hash)) return null;
 
-            // Lookups made before the scene exists resolve to null and are cached as not a
-            // station.
+            // Lookups made before the scene exists resolve to null and are not cached, so they
+            // are tried again.
             GameObject prefab = ZNetScene.instance != null ? ZNetScene.instance.GetPrefab(hash) : null;
             if (prefab != null)
             {
@@ -66,7 +66,7 @@ namespace ServerRates
             }
 
             // Hashes that are not stations are cached so the prefab is looked up only once.
-            if (known == null) { NotAStation.Add(hash); return null; }
+            if (known == null) { if (ZNetScene.instance != null) NotAStation.Add(hash); return null; }
             Known[hash] = known;
             return known;
         }

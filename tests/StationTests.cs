@@ -35,7 +35,12 @@ namespace ServerRates.Tests
             long started = world.Start.AddSeconds(-10).Ticks;
             fermenter.Set(ZDOVars.s_startTime, started);
 
+            // A pass before the scene exists leaves the fermenter for a later one.
+            ZNetScene scene = ZNetScene.instance;
+            ZNetScene.instance = null;
             world.Run(0f);
+            ZNetScene.instance = scene;
+            world.Run(1f);
 
             Assert.Equal(started + 2400L * 10000000L, fermenter.GetLong(ZDOVars.s_startTime, 0L));
         }
