@@ -245,11 +245,11 @@ namespace ServerRates
 
                 // The extra time is capped at the target cook time, so boosting never goes past
                 // done into the next stage.
-                float nyt = Mathf.Min(cooked + (mult - 1f) * elapsed, target);
-                zdo.Set("slot" + i, nyt);
+                float boosted = Mathf.Min(cooked + (mult - 1f) * elapsed, target);
+                zdo.Set("slot" + i, boosted);
                 // The baseline takes the boosted value, so the next check measures only real
                 // progress made after this one.
-                t.LastCooked[i] = nyt;
+                t.LastCooked[i] = boosted;
                 changed = true;
             }
             if (changed) { Publish(zdo); Log(info.Name + " x" + Rate.Fmt(mult) + ": cooking advanced"); }
