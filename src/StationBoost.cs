@@ -449,10 +449,10 @@ namespace ServerRates
             if (InfoShown.Count > 200)
             {
                 // Cooldown entries that expired more than one extra cooldown ago are dropped.
-                float now = Time.time - InfoCooldown * 2f;
+                float cutoff = Time.time - InfoCooldown * 2f;
                 List<string> stale = new List<string>();
                 foreach (KeyValuePair<string, float> p in InfoShown)
-                    if (p.Value < now) stale.Add(p.Key);
+                    if (p.Value < cutoff) stale.Add(p.Key);
                 foreach (string k in stale) InfoShown.Remove(k);
             }
             Scratch.Clear();
