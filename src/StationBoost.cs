@@ -151,7 +151,7 @@ namespace ServerRates
             // s. A negative shift pushes the start later.
             double shiftSeconds = duration * (1.0 - 1.0 / mult);
             // One second is 10,000,000 ticks, the unit of the stored start time and of TimeSpan.
-            long shift = (long)(shiftSeconds * 10000000.0);
+            long shift = (long)(shiftSeconds * TimeSpan.TicksPerSecond);
             long changed = startTicks - shift;
 
             zdo.Set(key, changed);
